@@ -35,6 +35,7 @@ namespace IxnoDex {
 
 			Lang.Add("27 Cầu Diễn - Hải Phòng Limo", "27 Cau Dien - Hai Phong Limo");
 			Lang.Add("Hải Phòng - 27 Cầu Diễn Limo", "Hai Phong - 27 Cau Dien Limo");
+			Lang.Add("Vé Bắc Nam", "North-South tickets");
 
 			GetMessagesResponse Messages = await ApiClient.GetMessages();
 			if (Messages.Status) {
@@ -79,6 +80,7 @@ namespace IxnoDex {
 			NextScreen.Text = Lang.Get(4);
 			LanguageButton.Source = Lang.Get(5);
 			LanguageChangeLabel.Text = Lang.Get(6);
+			BacNamSelectShift.Text = Lang.Get(10);
 
 			Routers = new List<Router>();
 			// Route ids 11 and 12 go into LimousineBookingInfo.RouterId; only the display name
@@ -134,6 +136,20 @@ namespace IxnoDex {
 		}
 
 		async void BacNamSelectShift_Clicked(object sender, EventArgs e) {
+			BacNamSelectShift.IsEnabled = false;
+			if (Station.AllStations == null || Station.AllStations.Count == 0) {
+				Station.AllStations = await MainRoutesApiClient.GetStations();
+			}
+			// The first search runs between the first two stations; with fewer, SelectShifts
+			// preselects the first one.
+			bool hasTwo = Station.AllStations.Count > 1;
+			MainRoutesBookingInfo BookingInfo = new MainRoutesBookingInfo {
+				StartDate = startDate.Date,
+				Departure = hasTwo ? Station.AllStations[0] : new Station(),
+				Destination = hasTwo ? Station.AllStations[1] : new Station()
+			};
+			await Navigation.PushAsync(new BacNam.SelectShifts { BookingInfo = BookingInfo });
+			BacNamSelectShift.IsEnabled = true;
 		}
 
 		/// <summary>

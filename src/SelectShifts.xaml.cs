@@ -7,6 +7,16 @@ using System.Linq;
 
 namespace IxnoDex
 {
+    /// <summary>
+    /// The indexes of the texts added in SelectShifts.BuildMessages.
+    /// </summary>
+    public enum LANG : byte
+    {
+        CHON_CHUYEN = 0,
+        NGAY_KHOI_HANH = 1,
+        NGAY_DA_HET_CHUYEN = 2
+    }
+
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SelectShifts : ContentPage
     {

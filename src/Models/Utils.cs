@@ -3,6 +3,12 @@ using Xamarin.Forms;
 
 namespace IxnoDex.Models
 {
+    public enum Languages
+    {
+        Vie,
+        Eng
+    }
+
     public class Shift
     {
         public int Id { get; set; }
