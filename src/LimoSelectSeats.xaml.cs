@@ -69,9 +69,15 @@ namespace IxnoDex
             PickPoint.ItemsSource = LimoDropPoints.PickPoint;
             DropPoint.ItemsSource = LimoDropPoints.DropPoint;
             // Selecting index 0 presets the first point of each list, so NextScreen always has a
-            // point to read unless a list is empty.
+            // point to read unless a list is empty; once the points are set, as on a return from
+            // the passengers page, the lists fetched anew select them again by Key.
             PickPoint.SelectedIndex = 0;
             DropPoint.SelectedIndex = 0;
+            if (IsPickpointSelected)
+            {
+                PickPoint.SelectedIndex = LimoDropPoints.PickPoint.FindIndex(p => p.Key == BookingInfo.PickPoint.Key);
+                DropPoint.SelectedIndex = LimoDropPoints.DropPoint.FindIndex(p => p.Key == BookingInfo.DropPoint.Key);
+            }
 
             // Adjust layout by seat count
             if (BookingInfo.Shift.SeatCount == 11)
@@ -118,7 +124,7 @@ namespace IxnoDex
             EmptySeatLabel.Text = Lang.Get(7); // "Ghế trống" : "Empty seat";
             BookedLabel.Text = Lang.Get(8); //"Ghế đã đặt" : "Booked seat";
             SelectedLabel.Text = Lang.Get(9); //"Ghế chọn" : "Seleced seat";
-            SetPickPoint.Text = Lang.Get(11); // "Chọn điểm đi" : "Set Pick Point";
+            SetPickPoint.Text = Lang.Get(IsPickpointSelected ? 12 : 11); // "Chọn điểm đi" : "Set Pick Point", or "Thay đổi" once set
             CalculatePrice();
 
 

@@ -27,6 +27,9 @@ namespace IxnoDex
         public LimousineBookingInfo BookingInfo;
         public List<LimousineShift> AllShifts = new List<LimousineShift>();
         MultiLangText Lang;
+        // The route this page was opened for: a tap sets BookingInfo's RouterId to the tapped
+        // shift's route for the seat page, so later appearances list this one again.
+        int? OpenedRouterId;
         public SelectShifts()
         {
             InitializeComponent();
@@ -53,18 +56,19 @@ namespace IxnoDex
             AllShiftsList.IsVisible = false;
             DateSelected.Text = Lang.Get((byte)LANG.NGAY_KHOI_HANH) + BookingInfo.StartDate.ToString("dd/MM/yyyy");
             ErrorWarning.Text = Lang.Get((byte)LANG.NGAY_DA_HET_CHUYEN);
+            OpenedRouterId = OpenedRouterId ?? BookingInfo.RouterId;
             // Shifts come back without route data, so each one is stamped with the route it was
             // fetched for; seat selection later reads RouterId from the tapped shift.
-            AllShifts = await ApiClient.GetLimoShifts(BookingInfo.RouterId, BookingInfo.StartDate);
+            AllShifts = await ApiClient.GetLimoShifts(OpenedRouterId.Value, BookingInfo.StartDate);
             foreach (var ashift in AllShifts)
             {
-                ashift.RouterId = BookingInfo.RouterId;
+                ashift.RouterId = OpenedRouterId.Value;
                 // First throws if Routers.All has no entry for this id.
-                ashift.RouteName = Routers.All.First(r => r.Id == BookingInfo.RouterId).Name;
+                ashift.RouteName = Routers.All.First(r => r.Id == OpenedRouterId.Value).Name;
             }
             // Every route except 11 pulls its linked shifts from route 13; route 11 uses 14.
             int subRouterId = 13;
-            if (BookingInfo.RouterId == 11) subRouterId = 14;
+            if (OpenedRouterId.Value == 11) subRouterId = 14;
             var subShifts = await ApiClient.GetLimoShifts(subRouterId, BookingInfo.StartDate);
             foreach (var ashift in subShifts)
             {

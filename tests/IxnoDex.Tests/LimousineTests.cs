@@ -18,6 +18,12 @@ namespace IxnoDex.Tests
             Assert.Equal("200 Station Road - 100 Main Street - Hải Phòng", shifts[1].RouteName);
             Assert.False(Get<Label>("ErrorWarning").IsVisible);
 
+            // The tap hands route 14 on to the seat page; back on the list, it is route 11's again.
+            OpenSeats("09:30");
+            Assert.Equal(14, LimousineBookingInfo.Current.RouterId);
+            Back();
+            Assert.Equal(new[] { "07:00", "09:30", "13:00" }, ((SelectShifts)Page).AllShifts.Select(s => s.Name));
+
             Back();
             OpenShifts(1);
             shifts = ((SelectShifts)Page).AllShifts;
@@ -49,6 +55,15 @@ namespace IxnoDex.Tests
             Assert.Equal("Tổng tiền: " + Money(570000), Text("TotalValueLabel"));
             Tap("Seat3");
             Assert.Equal("Tổng tiền: " + Money(270000), Text("TotalValueLabel"));
+
+            // Back from the passengers page, the chosen points stay selected and are booked again.
+            Tap("NextScreen");
+            Back();
+            Assert.Equal(1, Get<Picker>("PickPoint").SelectedIndex);
+            Assert.Equal(1, Get<Picker>("DropPoint").SelectedIndex);
+            Assert.Equal("Thay đổi", Get<Button>("SetPickPoint").Text);
+            Tap("NextScreen");
+            Assert.Equal(new[] { "CG", "CB" }, new[] { LimousineBookingInfo.Current.PickPoint.Key, LimousineBookingInfo.Current.DropPoint.Key });
         }
 
         [Fact]
