@@ -43,14 +43,14 @@ namespace IxnoDex {
 				string EngMessagesText = string.Empty;
 
 				foreach (string item in Messages.Messages) {
+					// A line break goes before every notice but the first, so repeated notices keep
+					// their own lines.
+					if (MessagesText.Length > 0) MessagesText += Environment.NewLine;
 					MessagesText += "- " + item;
-					// Compares by value, so a notice equal to the last one also gets no line break
-					// after it.
-					if (item != Messages.Messages.Last()) MessagesText += Environment.NewLine;
 				}
 				foreach (string item in Messages.Eng_Messages) {
+					if (EngMessagesText.Length > 0) EngMessagesText += Environment.NewLine;
 					EngMessagesText += "- " + item;
-					if (item != Messages.Eng_Messages.Last()) EngMessagesText += Environment.NewLine;
 				}
 
 				// Slot 7 is the empty pair added above; the server notices replace it so

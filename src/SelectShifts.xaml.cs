@@ -91,7 +91,7 @@ namespace IxnoDex
         /// The list is disabled while the tap is handled so a second tap does not build another
         /// seat page.
         /// </summary>
-        void AllShiftsList_ItemTapped(object sender, ItemTappedEventArgs e)
+        async void AllShiftsList_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             AllShiftsList.IsEnabled = false;
             LimoSelectSeats nextPage = new LimoSelectSeats();
@@ -104,7 +104,7 @@ namespace IxnoDex
                 // loads.
                 LimousineBookingInfo.Current.RouterId = selectedShift.RouterId.Value;
                 nextPage.BookingInfo = LimousineBookingInfo.Current;                
-                Navigation.PushAsync(nextPage);
+                await Navigation.PushAsync(nextPage);
             }
             AllShiftsList.IsEnabled = true;
         }

@@ -1,6 +1,7 @@
 using IxnoDex.Models;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -144,6 +145,10 @@ namespace IxnoDex.BacNam
                 await Navigation.PopAsync(true);
             }
 
+            // Controls added on an earlier appearance are removed; the XAML holds only the legend
+            // labels and the two floor labels.
+            foreach (View added in LegendsGrid.Children.OfType<Button>().ToList()) LegendsGrid.Children.Remove(added);
+            foreach (View added in SeatsGrid.Children.Where(v => v is Button || (v as Label)?.Text == "WC").ToList()) SeatsGrid.Children.Remove(added);
             LegendsGrid.Children.Add(new Button() { Style = Styles["AvailableSeat"], HeightRequest = 20, WidthRequest = 20 }, 0, 0);
             LegendsGrid.Children.Add(new Button() { Style = Styles["BookedSeat"], HeightRequest = 20, WidthRequest = 20 }, 2, 0);
             LegendsGrid.Children.Add(new Button() { Style = Styles["SelectedSeat"], HeightRequest = 20, WidthRequest = 20 }, 4, 0);

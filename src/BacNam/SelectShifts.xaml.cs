@@ -76,6 +76,12 @@ namespace IxnoDex.BacNam
         {
             var From = (Station)BacNamFromPoint.SelectedItem;
             var To = (Station)BacNamToPoint.SelectedItem;
+            // With no stations fetched, nothing is selected and there is no route to search.
+            if (From == null || To == null)
+            {
+                await DisplayAlert("Lỗi!", "Lỗi API, vui lòng thử lại sau", "Ok");
+                return 0;
+            }
             // BookingInfo is overwritten before validation, so rejected choices are still stored.
             BookingInfo.Departure = From;
             BookingInfo.Destination = To;

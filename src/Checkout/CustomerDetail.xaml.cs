@@ -101,7 +101,7 @@ namespace IxnoDex.Checkout
         protected async void Payment_Clicked(object sender, EventArgs e)
         {
             this.disableButton();
-            int paymentType = 1;
+            int paymentType = ((Button)sender).ClassId == "international" ? 2 : 1;
 
             if (string.IsNullOrWhiteSpace(this.EmailAddress.Text) ||
                 string.IsNullOrWhiteSpace(this.PhoneNumber.Text) ||
@@ -119,9 +119,8 @@ namespace IxnoDex.Checkout
             if (cardFee != null)
             {
                 extra = cardFee.DomesticFee;
-                if (((Button)sender).ClassId == "international")
+                if (paymentType == 2)
                 {
-                    paymentType = 2;
                     extra = cardFee.InternationalFee;
                 }
             }

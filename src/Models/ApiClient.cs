@@ -14,7 +14,7 @@ namespace IxnoDex.Models
     {
         public static string Username = "YOUR_API_USERNAME";
         public static string Key = "YOUR_API_KEY";
-        public static string LinkApi = "http://api.busline.example:8686/Service.svc/rest/";
+        public static string LinkApi = "https://api.busline.example:8686/Service.svc/rest/";
 
         public static HttpClient GetClient()
         {
@@ -122,7 +122,7 @@ namespace IxnoDex.Models
         public static async Task<List<Router>> GetLimoRouters()
         {
             var jo = await Get($"GetLimousineRouters?username={Username}&key={Key}");
-            return jo["ListRouters"].ToObject<List<Router>>();
+            return jo?["ListRouters"]?.ToObject<List<Router>>() ?? new List<Router>();
         }
 
         public static async Task<List<LimousineShift>> GetLimoShifts(int routerId, DateTime date)

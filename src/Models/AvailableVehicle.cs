@@ -65,7 +65,7 @@ namespace IxnoDex.Models
         }
 
         [DataMember]
-        public string EndTime { get { return Utils.TimeSpanToString(REndTime); } set { _endtime = value; } }
+        public string EndTime { get { return string.IsNullOrWhiteSpace(_endtime) ? Utils.TimeSpanToString(REndTime) : _endtime; } set { _endtime = value; } }
 
         [DataMember]
         public string VehicleType { get; set; }

@@ -84,6 +84,7 @@ namespace IxnoDex.BookingServer
     {
         public string Id { get; set; }
         public decimal Amount { get; set; }
+        public int PaymentType { get; set; }
         public bool Paid { get; set; }
     }
 
@@ -106,6 +107,7 @@ namespace IxnoDex.BookingServer
     {
         public string TransactionId { get; set; }
         public string TotalValue { get; set; }
+        public int PaymentType { get; set; }
     }
 
     public class ShiftRequest

@@ -127,7 +127,8 @@ namespace IxnoDex.BookingServer
                     var transaction = new Transaction
                     {
                         Id = (transactions.Count + 1).ToString(),
-                        Amount = decimal.Parse(r.TotalValue, CultureInfo.InvariantCulture)
+                        Amount = decimal.Parse(r.TotalValue, CultureInfo.InvariantCulture),
+                        PaymentType = r.PaymentType
                     };
                     transactions.Add(transaction);
                     return new { TransactionId = transaction.Id, PaymentLink = $"{request.Scheme}://{request.Host}/Service.svc/rest/PaymentPage?id={transaction.Id}" };
@@ -139,7 +140,7 @@ namespace IxnoDex.BookingServer
                 lock (sync) transaction = transactions.FirstOrDefault(t => t.Id == id);
                 if (transaction == null) return Results.NotFound();
                 return Results.Content("<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>Thanh toán</title></head><body>"
-                    + $"<h1>Thanh toán thẻ</h1><p>Giao dịch {transaction.Id}: {transaction.Amount.ToString("N0", CultureInfo.InvariantCulture)} đ</p>"
+                    + $"<h1>Thanh toán thẻ</h1><p>Giao dịch {transaction.Id}: {transaction.Amount.ToString("N0", CultureInfo.InvariantCulture)} đ, {(transaction.PaymentType == 2 ? "thẻ quốc tế" : "thẻ nội địa")}</p>"
                     + $"<input type=\"hidden\" name=\"ixnodex\" value=\"{(transaction.Paid ? "success" : "pending")}\"></body></html>", "text/html; charset=utf-8");
             });
 

@@ -1,4 +1,5 @@
 using System.Linq;
+using IxnoDex.Models;
 using Xamarin.Forms;
 using Xunit;
 
@@ -9,6 +10,14 @@ namespace IxnoDex.Tests
         [Fact]
         public void Buses_SameStationAlerts_SearchListsServerBuses()
         {
+            // No stations fetched: an alert, not a crash.
+            var api = ApiClient.LinkApi;
+            ApiClient.LinkApi = Server.Url + "/missing/";
+            Tap("BacNamSelectShift");
+            Assert.Equal("Lỗi API, vui lòng thử lại sau", AnswerAlert());
+            Back();
+            ApiClient.LinkApi = api;
+
             Tap("BacNamSelectShift");
             var page = (BacNam.SelectShifts)Page;
             Assert.Equal("Vinh", ((Models.Station)Get<Picker>("BacNamToPoint").SelectedItem).NativeName);

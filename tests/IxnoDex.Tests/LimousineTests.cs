@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Net.Http;
 using IxnoDex.Checkout;
 using IxnoDex.Models;
 using Xamarin.Forms;
@@ -124,7 +125,21 @@ namespace IxnoDex.Tests
             Assert.IsType<Payment>(Page);
             Assert.Equal("Tổng tiền: " + Money(booking.TicketInfo.TotalPrice), contact.FindByName<Label>("TotalValueLabel").Text);
             Assert.Equal(new[] { "2", "7", "5a", "1", "3" }, BookedSeats());
-            Assert.False(string.IsNullOrEmpty(booking.PaymentUrl));
+            Assert.Contains("thẻ quốc tế", new HttpClient().GetStringAsync(booking.PaymentUrl).Result);
+
+            // Tapped before the card fees arrive, the button still picks the card type.
+            Tap("CancelBottomButton");
+            AnswerAlert(true);
+            Back();
+            Passenger("1", "An");
+            Passenger("3", "Bình");
+            Run(() =>
+            {
+                Get<Button>("ConfirmButton").SendClicked();
+                Get<Entry>("FullName").Text = Get<Entry>("PhoneNumber").Text = Get<Entry>("EmailAddress").Text = "An";
+                Get<Button>("InternationalPayment").SendClicked();
+            });
+            Assert.Contains("thẻ quốc tế", new HttpClient().GetStringAsync(LimousineBookingInfo.Current.PaymentUrl).Result);
         }
 
         [Fact]
