@@ -65,9 +65,7 @@ namespace IxnoDex
                 return;
             foreach (var seatId in BookingInfo.Seats)
             {
-                // passanger name input
-                var entry = new Entry();
-                entry.Placeholder = this.Lang.Get(2) + " " + seatId;
+                // passenger name input
                 var pic = new PassengerInputControl() { SeatNo = seatId, BookingInfo = BookingInfo };
                 pic.OnPickUpStatusChanged += NewPassenger_OnPickUpStatusChanged;
                 // Seats are keyed by seat id, so a duplicate seat in BookingInfo.Seats would throw
@@ -108,24 +106,24 @@ namespace IxnoDex
 
         async void ConfirmButton_Clicked(object sender, EventArgs e)
         {
-            bool hasValue = false;
+            bool hasMissingValue = false;
             // Rebuilt on every tap. If validation stops the loop part-way, Names keeps only the
             // seats checked before the first gap, but the early return means that partial list is
             // never used.
             BookingInfo.Names = new List<LimousineSeat>();
             foreach (var item in NameEntries)
             {
-                // Despite its name, hasValue marks a missing value: a blank name, or a pick-up
-                // with no address. Either one stops the check at the first offending seat.
+                // A missing value is a blank name, or a pick-up with no address. Either one stops the
+                // check at the first offending seat.
                 if (string.IsNullOrWhiteSpace(item.Value.PassengerName))
                 {
-                    hasValue = true;
+                    hasMissingValue = true;
                     break;
                 }
                 
                 if (item.Value.IsPickUp && string.IsNullOrWhiteSpace(item.Value.PickUpAddress))
                 {
-                    hasValue = true;
+                    hasMissingValue = true;
                     break;
                 }
                 
@@ -137,7 +135,7 @@ namespace IxnoDex
                     PickUpAddress = item.Value.PickUpAddress
                 });
             }
-            if(hasValue)
+            if(hasMissingValue)
             {
                 await DisplayAlert("Error!", Lang.Get(6), "Ok");
                 return;
