@@ -156,30 +156,30 @@ namespace IxnoDex.BacNam
 
 
             // hai hàng cuối có 10 ghế (1,2,...,8,9,10)
-            List<int> RightValue10Seat = new List<int>() { 0, 2, 4, 6, 8,10 };
-            // row begin
-            List<int> BeginRow = new List<int>() { 1, 0, 15, 0, 27, 0, 8, 0, 21, 0, 33 };
+            List<int> SeatColumns = new List<int>() { 0, 2, 4, 6, 8,10 };
+            // first seat of each column
+            List<int> ColumnFirstSeat = new List<int>() { 1, 0, 15, 0, 27, 0, 8, 0, 21, 0, 33 };
 
-            bool WCFirstTime = false;
-            for (int RightValue = 0; RightValue < 11; RightValue++)
+            bool WCAdded = false;
+            for (int Column = 0; Column < 11; Column++)
             {
-                if (RightValue10Seat.Contains(RightValue))
+                if (SeatColumns.Contains(Column))
                 {
-                    // Each run starts at BeginRow[column] and counts up one per row. Column 0
-                    // holds 1–6, column 6 holds 8–13, and column 10 holds 33–38.
-                    int CurrentCell = BeginRow[RightValue];
+                    // Each run starts at ColumnFirstSeat[Column] and counts up one per row.
+                    // Column 0 holds 1–6, column 6 holds 8–13, and column 10 holds 33–38.
+                    int CurrentSeat = ColumnFirstSeat[Column];
 
-                    for (int Left = 0; Left < 6; Left++)
+                    for (int Row = 0; Row < 6; Row++)
                     {
                         // Only column 4 reaches 29. Its third row becomes the WC label. The
                         // decrement cancels the increment below, so 29 moves down a row and the
                         // run reads 27, 28, WC, 29, 30, 31.
-                        if (CurrentCell == 29 && WCFirstTime == false)
+                        if (CurrentSeat == 29 && WCAdded == false)
                         {
-                            SeatsGrid.Children.Add(new Label() { Text = "WC" }, RightValue, Left + 1);
-                            CurrentCell--;
+                            SeatsGrid.Children.Add(new Label() { Text = "WC" }, Column, Row + 1);
+                            CurrentSeat--;
 
-                            WCFirstTime = true;
+                            WCAdded = true;
                         }
                         else
                         {
@@ -189,16 +189,16 @@ namespace IxnoDex.BacNam
                             Button SeatButton = new Button()
                             {
                                 Style = Styles["BookedSeat"],
-                                CommandParameter = CurrentCell,
+                                CommandParameter = CurrentSeat,
 
                                 IsEnabled = false,
                             };
                             SeatButton.Clicked += SeatClicked_Clicked;
-                            SeatsGrid.Children.Add(SeatButton, RightValue, Left + 1);
+                            SeatsGrid.Children.Add(SeatButton, Column, Row + 1);
 
-                            SeatButtons.Add(CurrentCell, SeatButton);
+                            SeatButtons.Add(CurrentSeat, SeatButton);
                         }
-                        CurrentCell++;
+                        CurrentSeat++;
                     }
                 }
             }
