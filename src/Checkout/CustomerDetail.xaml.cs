@@ -197,7 +197,7 @@ namespace IxnoDex.Checkout
                 pickNamesStr += seatNo + ":" + pickSeats[i].Name;
             }
             
-            BookingLimousineTicketResponse bookingInfo = await ApiClient.BookingLimousineTicket(
+            BookingLimousineTicketResponse bookingResponse = await ApiClient.BookingLimousineTicket(
                 BookingInfo.ShiftId,
                 BookingInfo.StartDate,
                 BookingInfo.SeatsString(),
@@ -209,13 +209,13 @@ namespace IxnoDex.Checkout
                 BookingInfo.RouterId.ToString(),
                 false
             );
-            if (bookingInfo.Status)
+            if (bookingResponse.Status)
             {
-                BookingInfo.TicketInfo = bookingInfo.TicketInfomations;
+                BookingInfo.TicketInfo = bookingResponse.TicketInfomations;
             }
             else
             {
-                await DisplayAlert("Lỗi", bookingInfo.Message, "Ok");
+                await DisplayAlert("Lỗi", bookingResponse.Message, "Ok");
                 this.enableButton();
                 return;
             }
