@@ -18,8 +18,7 @@ namespace IxnoDex.Models
 
         public static HttpClient GetClient()
         {
-            var url = LinkApi;
-            var client = new HttpClient { BaseAddress = new Uri(url) };
+            var client = new HttpClient { BaseAddress = new Uri(LinkApi) };
 
             client.DefaultRequestHeaders.Accept.Clear();
             client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
@@ -238,8 +237,6 @@ namespace IxnoDex.Models
         {
             try
             {
-                var username = Username;
-                var key = Key;
                 var extInfo = Utils.Version;
                 try
                 {
@@ -250,8 +247,8 @@ namespace IxnoDex.Models
 
                 var request = new
                 {
-                    username = username,
-                    key = key,
+                    username = ApiClient.Username,
+                    key = ApiClient.Key,
                     transactionid = tranId,
                     steptype = stepId,
                     hardwarecode = extInfo
